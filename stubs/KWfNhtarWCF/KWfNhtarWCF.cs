@@ -9,7 +9,9 @@ using KWfNhtarBD.ServiceReference;
 
 namespace KWfNhtarWCF
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono's dispatcher replaces every exception, FaultException too, with a generic internal
+    // error unless exception details are included, so the client would never see the fault's text.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class KWfNhtarWCF : IKWfNhtarWCF
     {
         public static string User;
