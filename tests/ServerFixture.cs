@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using System.ServiceModel;
+using Xunit;
+
+namespace KWfNhtarBD.Tests
+{
+    /// <summary>
+    /// Hosts the stand-in server in the test process through its own hosting code, once for the
+    /// whole collection, and keeps what it prints.
+    /// </summary>
+    public class ServerFixture : IDisposable
+    {
+        public const string Address = "localhost:18090";
+        public StringWriter Printed = new StringWriter();
+        public ServiceHost Host;
+
+        public ServerFixture()
+        {
+            Console.SetOut(TextWriter.Synchronized(Printed));
+            Start();
+        }
+
+        public void Start()
+        {
+            Host = KWfNhtarWCF.Program.Host(18090, "ana", "secreto");
+        }
+
+        /// <summary>
+        /// A new host on the same port stands for a server restart: the sessions are gone, the
+        /// in-memory data stays.
+        /// </summary>
+        public void Restart()
+        {
+            Host.Close();
+            Start();
+        }
+
+        public void Dispose()
+        {
+            Host.Close();
+        }
+    }
+
+    [CollectionDefinition("Server")]
+    public class ServerCollection : ICollectionFixture<ServerFixture>
+    {
+    }
+}
