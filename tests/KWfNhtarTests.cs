@@ -191,7 +191,7 @@ namespace KWfNhtarBD.Tests
         [Fact]
         public void GenericWithoutServerGivesTheInactivityMessage()
         {
-            server.Host.Close();
+            server.Stop();
             try
             {
                 COMException e = Assert.Throws<COMException>(() => client.Generic(new object[] { "a" }, out dataOut));

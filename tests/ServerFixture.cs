@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.ServiceModel;
+using System.Threading;
 using Xunit;
 
 namespace KWfNhtarBD.Tests
@@ -27,18 +28,29 @@ namespace KWfNhtarBD.Tests
         }
 
         /// <summary>
+        /// Mono's dispatcher starts waiting for a session's next message just after each reply.
+        /// A host closed in that moment throws on a pool thread, which ends the test process, so
+        /// the last reply is given time to settle first.
+        /// </summary>
+        public void Stop()
+        {
+            Thread.Sleep(200);
+            Host.Close();
+        }
+
+        /// <summary>
         /// A new host on the same port stands for a server restart: the sessions are gone, the
         /// in-memory data stays.
         /// </summary>
         public void Restart()
         {
-            Host.Close();
+            Stop();
             Start();
         }
 
         public void Dispose()
         {
-            Host.Close();
+            Stop();
         }
     }
 
