@@ -14,7 +14,7 @@ namespace KWfNhtarBD.Tests
     {
         public const string Address = "localhost:18090";
         public StringWriter Printed = new StringWriter();
-        public ServiceHost Host;
+        ServiceHost host;
 
         public ServerFixture()
         {
@@ -24,7 +24,7 @@ namespace KWfNhtarBD.Tests
 
         public void Start()
         {
-            Host = KWfNhtarWCF.Program.Host(18090, "ana", "secreto");
+            host = KWfNhtarWCF.Program.Host(18090, "ana", "secreto");
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace KWfNhtarBD.Tests
         public void Stop()
         {
             Thread.Sleep(200);
-            Host.Close();
+            host.Close();
         }
 
         /// <summary>
