@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Threading;
 using Xunit;
 
 namespace KWfNhtarBD.Tests
@@ -28,6 +29,10 @@ namespace KWfNhtarBD.Tests
         public void Dispose()
         {
             client.Dispose();
+            // The stand-in closes its side of the session about 50 ms later. Mono's listener
+            // loses a connection that comes in while it does so, and that client then waits for
+            // ever, so the next test connects only once the session is closed.
+            Thread.Sleep(250);
         }
 
         object Apply(string provider)
