@@ -64,6 +64,10 @@ namespace KWfNhtarBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            // The old channel is aborted, not closed, because its session may already have
+            // dropped; otherwise its connection would stay open.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKWfNhtarWCF>(valueA, valueB).Channel;
         }
 
@@ -110,14 +114,10 @@ namespace KWfNhtarBD
             catch (TimeoutException ex)
             {
                 // TimeoutException does not derive from CommunicationException, so it needs its
-                // own reconnect branch.
+                // own reconnect branch. The server may already have applied the delta, so it is
+                // not sent again; the caller gets the inactivity message.
                 InicializaServer();
-                object retorno;
-                retorno = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (retorno == null)
-                    return DBNull.Value;
-                else
-                    return retorno;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -618,17 +618,10 @@ namespace KWfNhtarBD
             }
             catch (TimeoutException e)
             {
+                // The server may still be running the statement or have run it, so it is not
+                // sent again after the reconnect.
                 InicializaServer();
-                object[] lsDataIN = (object[])pDataIN;
-
-                object[] lsDataOUT;
-
-                //Ejecutar el objeto
-                int iRet = com.EjecutarSQL(lsDataIN, out lsDataOUT, out pStError);
-
-                pDataOUT = lsDataOUT;
-
-                return iRet;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -173,15 +176,48 @@ namespace KWfNhtarBD.Tests
 
         /// <summary>
         /// Under Mono the first call on a dropped connection fails with TimeoutException, which
-        /// these calls retry, so each runs as the first call after its own restart.
+        /// AS_GetRecords retries.
         /// </summary>
         [Fact]
         public void RetryingCallsRebuildTheChannelAndLogInAgainAfterARestart()
         {
             Apply("Reinicio");
             Assert.Equal(2, ((object[])AfterRestart(() => GetRecords("Reinicio", ""))).Length);
-            Assert.Equal(DBNull.Value, AfterRestart(() => Apply("Reinicio")));
-            Assert.Equal(0, AfterRestart(() => client.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error)));
+        }
+
+        /// <summary>
+        /// The calls time out while the stand-in is busy and run once it is free again. They must
+        /// not be sent a second time, and the channel that replaces the timed-out one is logged in.
+        /// </summary>
+        [Fact]
+        public void TimedOutWritesAreNotSentAgain()
+        {
+            Assert.Throws<COMException>(() => WhileServerBusy(() => Apply("Lento")));
+            Assert.Equal(2, ((object[])GetRecords("Lento", "")).Length);
+            Assert.Throws<COMException>(() => WhileServerBusy(() => client.EjecutarSQL(new object[] { "UPDATE lento" }, out dataOut, out error)));
+            Assert.Single(Regex.Matches(server.Printed.ToString(), "EjecutarSQL UPDATE lento"));
+        }
+
+        /// <summary>
+        /// The stand-in prints each call before it runs it, so holding the console's lock keeps it
+        /// busy for a second. The client's channel is given a timeout shorter than that.
+        /// </summary>
+        object WhileServerBusy(Func<object> call)
+        {
+            FieldInfo com = typeof(KWfNhtar).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
+            ((IClientChannel)com.GetValue(client)).OperationTimeout = TimeSpan.FromMilliseconds(200);
+            ManualResetEvent held = new ManualResetEvent(false);
+            Thread busy = new Thread(() => { lock (Console.Out) { held.Set(); Thread.Sleep(1000); } });
+            busy.Start();
+            held.WaitOne();
+            try
+            {
+                return call();
+            }
+            finally
+            {
+                busy.Join();
+            }
         }
 
         object AfterRestart(Func<object> call)
