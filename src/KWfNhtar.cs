@@ -43,7 +43,8 @@ namespace KWfNhtarBD
         /// Rebuilds the channel from the last values given to Set_Appserver, then repeats the login
         /// with the last input given to ProgramLogin. A login result of 1 becomes a COMException
         /// carrying the server's error text. A transport failure during this login returns 0, so it
-        /// does not throw here; the retried call that follows meets the error instead.
+        /// does not throw here; the retried call that follows meets the error instead, or, in the
+        /// timeout branches that do not retry, the caller gets the inactivity message.
         /// </summary>
         private void InicializaServer()
         {
