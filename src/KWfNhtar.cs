@@ -29,8 +29,8 @@ namespace KWfNhtarBD
         object g_data_in;
         object g_data_out;
         String g_Txterror;
-        String g_valueA;
-        String g_valueB;
+        String g_server;
+        String g_service;
 
         public KWfNhtar()
         {
@@ -50,7 +50,7 @@ namespace KWfNhtarBD
         {
             // This creates a new channel, because the old one cannot be reused once the service
             // session has dropped.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
 
@@ -61,15 +61,15 @@ namespace KWfNhtarBD
         /// <summary>
         /// These values are kept so InicializaServer can open the same endpoint again later.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_service = service;
             // The old channel is aborted, not closed, because its session may already have
             // dropped; otherwise its connection would stay open.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<IKWfNhtarWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKWfNhtarWCF>(server, service).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -658,7 +658,7 @@ namespace KWfNhtarBD
     [ComVisible(true)]
     public interface IWorkflowClient
     {
-        void Set_Appserver(string valueA, string valueB);      
+        void Set_Appserver(string server, string service);      
 
 
         #region IProgramasBASE Members

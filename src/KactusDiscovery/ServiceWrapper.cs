@@ -7,19 +7,19 @@ using System.ServiceModel.Description;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a channel of contract T to the service valueB on the server valueA (host:port)
+    /// Opens a channel of contract T to the service named service on server (host:port)
     /// over net.tcp, which gives the session that the contract requires.
     /// </summary>
     public class ServiceWrapper<T>
     {
         T channel;
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string server, string service)
         {
             // Every construction makes a new factory and channel, because InicializaServer relies
             // on this to replace a channel whose session has dropped.
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+                new EndpointAddress("net.tcp://" + server + "/" + service));
             KnownTypesSerializerBehavior.Apply(factory.Endpoint);
             channel = factory.CreateChannel();
         }
