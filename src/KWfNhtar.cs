@@ -530,8 +530,7 @@ namespace KWfNhtarBD
             {
                 object[] lsDataIn = (object[])pDataIN;
 
-                int i = com.GenerarRMT(lsDataIn);
-                return i;
+                return com.GenerarRMT(lsDataIn);
 
             }
             catch (FaultException e)
