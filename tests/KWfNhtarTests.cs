@@ -179,10 +179,13 @@ namespace KWfNhtarBD.Tests
         /// AS_GetRecords retries.
         /// </summary>
         [Fact]
-        public void RetryingCallsRebuildTheChannelAndLogInAgainAfterARestart()
+        public void GetRecordsRebuildsTheChannelAndLogsInAgainAfterARestart()
         {
             Apply("Reinicio");
-            Assert.Equal(2, ((object[])AfterRestart(() => GetRecords("Reinicio", ""))).Length);
+            server.Restart();
+            int start = server.Printed.ToString().Length;
+            Assert.Equal(2, ((object[])GetRecords("Reinicio", "")).Length);
+            Assert.Contains("ProgramLogin ana", server.Printed.ToString().Substring(start));
         }
 
         /// <summary>
@@ -218,15 +221,6 @@ namespace KWfNhtarBD.Tests
             {
                 busy.Join();
             }
-        }
-
-        object AfterRestart(Func<object> call)
-        {
-            server.Restart();
-            int start = server.Printed.ToString().Length;
-            object result = call();
-            Assert.Contains("ProgramLogin ana", server.Printed.ToString().Substring(start));
-            return result;
         }
 
         [Fact]
